@@ -295,7 +295,7 @@ namespace Sydevia.Devices.CrossBoardAccessLib
         /// <returns>массив байтов, возвращенных драйвером</returns>
         public byte[] SendData(byte[] request)
         {
-            OperationResult result = _client.DoDeviceOperation(_guid, "SendData", null);
+            OperationResult result = _client.DoDeviceOperation(_guid, "SendData", SerializeParams(new Object[] { request }));
             OperationResultWrapper wrap = SetNewResult(result);
             return (byte[])wrap.Ret_Value;
         }
