@@ -6,6 +6,9 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
+// окна Windows Forms в Mono нельзя показывать из нескольких потоков сразу
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
