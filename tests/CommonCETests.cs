@@ -111,6 +111,7 @@ namespace Tests
             Assert.Equal("день", DateFormatter.GetTextDays(21));
             Assert.Equal("дня", DateFormatter.GetTextDays(3));
             Assert.Equal("дней", DateFormatter.GetTextDays(11));
+            Assert.Equal("дней", DateFormatter.GetTextDays(111));
             Assert.Equal("часов", DateFormatter.GetTextHours(25));
             Assert.Equal("минуты", DateFormatter.GetTextMins(42));
         }

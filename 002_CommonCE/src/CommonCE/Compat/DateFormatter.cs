@@ -26,7 +26,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static string GetTextDays(int count)
 		{
 			int lastdigit = count % 10;
-			switch (count)
+			switch (count % 100)
 			{
 				case 11:
 				case 12:
@@ -58,7 +58,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static string GetTextHours(int count)
 		{
 			int lastdigit = count % 10;
-			switch (count)
+			switch (count % 100)
 			{
 				case 11:
 				case 12:
@@ -90,7 +90,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static string GetTextMins(int count)
 		{
 			int lastdigit = count % 10;
-			switch (count)
+			switch (count % 100)
 			{
 				case 11:
 				case 12:
