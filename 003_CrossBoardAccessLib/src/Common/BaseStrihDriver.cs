@@ -38,9 +38,6 @@ namespace Sydevia.Devices.Common
         private byte[] _SentBytes;
         private byte[] _ReceivedBytes;
 
-        public event PortOpenedDelegate OnPortOpened;
-        public event PortClosedDelegate OnPortClosed;
-
         public BaseStrihDriver(DeviceConnectionParams parms)
         {
             _Params = parms;
@@ -90,16 +87,6 @@ namespace Sydevia.Devices.Common
                 }
                 return "Ошибка устройства " + _DeviceErrorCode;
             }
-        }
-
-        public byte[] SentBytes
-        {
-            get { return _SentBytes; }
-        }
-
-        public byte[] ReceivedBytes
-        {
-            get { return _ReceivedBytes; }
         }
 
         public string SentBytesStr
@@ -191,7 +178,6 @@ namespace Sydevia.Devices.Common
                 {
                     throw new IOException("Не удалось открыть порт COM" + ComPort, e);
                 }
-                if (OnPortOpened != null) OnPortOpened(this);
                 port.Write(request);
                 _ReceivedBytes = ReadFrame(port);
                 _LastResult = true;
@@ -208,7 +194,6 @@ namespace Sydevia.Devices.Common
             finally
             {
                 port.Dispose();
-                if (OnPortClosed != null) OnPortClosed(this);
             }
             return null;
         }

@@ -52,7 +52,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
         {
             SqlParameter parameter = new SqlParameter("@" + name, type);
             if (size > 0)
-                parameter.Size = size > 4000 ? -1 : size;
+                parameter.Size = size > 4000 ? -1 : size; // больше 4000 символов - nvarchar(max)
             parameter.Direction = direction;
             parameter.Value = value ?? DBNull.Value;
             parameters.Add(parameter);
