@@ -32,11 +32,13 @@ namespace SerialDeviceLib
         }
 
         /// <summary>
-        /// Чтение одного байта (TimeoutException, если ответа нет)
+        /// Чтение одного байта (TimeoutException, если ответа нет или другой конец линии закрыт)
         /// </summary>
         public byte ReadByte()
         {
-            return (byte)_Port.ReadByte();
+            int value = _Port.ReadByte();
+            if (value < 0) throw new TimeoutException();
+            return (byte)value;
         }
 
         public void Dispose()
