@@ -2,7 +2,7 @@
 // Играет одну плату на последовательной линии (конец пары псевдотерминалов, созданной socat, см. crossboard.sh):
 // отвечает по протоколу кросс-платы (02 ADDR LEN CMD DATA... LRC) на своём адресе, хранит своё состояние
 // (поля таблицы 1 и их начальные значения, Watch Dog, блокировку ПК, последнюю кнопку как код действия, адрес)
-// и молчит на чужой адрес или неверный LRC.
+// и молчит на чужой адрес, неверный LRC или кадр без команды (LEN 0).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -86,7 +86,7 @@ namespace CrossBoardStub
 
         static byte[] Handle(byte[] frame)
         {
-            if (frame[1] != address || Lrc(frame, frame.Length - 1) != frame[frame.Length - 1]) return null;
+            if (frame[1] != address || frame[2] == 0 || Lrc(frame, frame.Length - 1) != frame[frame.Length - 1]) return null;
             byte cmd = frame[3];
             byte[] data = new byte[frame[2] - 1];
             Array.Copy(frame, 4, data, 0, data.Length);
