@@ -75,7 +75,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		/// <param name="data">Массив байтов</param>
 		public static void BooleanToBit(bool value, byte index, short start, byte[] data)
 		{
-			if (index <= 8)
+			if (index < 8)
 			{
 				var bits = new byte[] { 0x01, 0x02, 0x04, 0x08, 0x10, 0x20, 0x40, 0x80 };
 				if ((data[start] & bits[index]) == bits[index])
