@@ -65,6 +65,8 @@ namespace Tests
             Assert.Equal(0x08, flags[0]);
             Converter.BooleanToBit(false, 3, 0, flags);
             Assert.Equal(0, flags[0]);
+            Converter.BooleanToBit(true, 8, 0, flags);
+            Assert.Equal(0, flags[0]);
 
             Assert.Equal(123456789UL, Converter.DESDeCryptInt64(Converter.DESCryptInt64(123456789UL)));
             Assert.Equal(new byte[] { 1, 2, 3 }, Converter.DESDeCryptBytes(Converter.DESCryptBytes(new byte[] { 1, 2, 3 }), 3));

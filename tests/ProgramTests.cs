@@ -176,6 +176,9 @@ namespace Tests
         {
             Assert.StartsWith("02 51 19 FC 00 01 01 01 00 02 05 0F 03 18 00 01 E2 40 43 72 6F 73 73 5F 43 55 42 45 17",
                 BoardFixture.Run("/s5", "--package=02 51 01 FC AE"));
+            // кадр без команды (LEN 0): плата молчит, программа сообщает об отсутствии ответа, плата работает дальше
+            Assert.Contains("Устройство не отвечает", BoardFixture.Run("/s5", "--package=02 51 00 53"));
+            Assert.StartsWith("Cross_CUBE", BoardFixture.Run("/d5", "-di"));
         }
 
         [Theory]
