@@ -100,7 +100,7 @@ namespace Tests
             BoardFixture.Run("/d5", "-wt", "--field=2", "--value=-7");
             BoardFixture.Run("/d5", "-wt", "--field=3", "--value=9");
             string output = BoardFixture.Run("/d5", "-dt");
-            Assert.Contains("Имя устройства (0): шлагбаум", output);
+            Assert.Contains("Имя устройства (0): Шлагбаум", output);
             Assert.Contains("Таймаут Watch Dog, с (1): 120", output);
             Assert.Contains("Длительность нажатия кнопки, мс (2): -7", output);
             Assert.Contains("Яркость индикации (3): 9", output);
@@ -177,13 +177,16 @@ namespace Tests
             Assert.StartsWith("02 51 19 FC 00 01 01 01 00 02 05 0F 03 18 00 01 E2 40 43 72 6F 73 73 5F 43 55 42 45 17",
                 BoardFixture.Run("/s5", "--package=02 51 01 FC AE"));
             // кадр без команды (LEN 0): плата молчит, программа сообщает об отсутствии ответа, плата работает дальше
-            Assert.Contains("Устройство не отвечает", BoardFixture.Run("/s5", "--package=02 51 00 53"));
+            int exitCode;
+            Assert.Contains("Устройство не отвечает", BoardFixture.Run(out exitCode, "/s5", "--package=02 51 00 53"));
+            Assert.Equal(9900, exitCode);
             Assert.StartsWith("Cross_CUBE", BoardFixture.Run("/d5", "-di"));
         }
 
         [Theory]
         [InlineData("Отсутствуют обязательные параметры --value=... и --field=...", "-wt", "--field=1")]
         [InlineData("Не указан параметр --field", "-rf")]
+        [InlineData("Недопустимое значение параметра --field", "-rf", "--field=abc")]
         [InlineData("Не указан параметр --state", "-swd")]
         [InlineData("Не указан параметр --state", "-spc")]
         [InlineData("Не указан параметр --button", "-pcb")]

@@ -178,13 +178,20 @@ namespace CrossBoardUtil
                     if (arg.ToLower().StartsWith("--field="))
                     {
                         Int32 n = -1;
-                        Int32.TryParse(arg.ToLower().Replace("--field=", ""), out n);
-                        CommandData.Add("field", n);
+                        if (Int32.TryParse(arg.ToLower().Replace("--field=", ""), out n))
+                        {
+                            CommandData.Add("field", n);
+                        }
+                        else
+                        {
+                            System.Environment.ExitCode = 9999;
+                            Console.WriteLine("Недопустимое значение параметра --field");
+                        }
                     }
 
                     if (arg.ToLower().StartsWith("--value="))
                     {
-                        string v = arg.ToLower().Replace("--value=", "");
+                        string v = arg.Substring("--value=".Length);
                         CommandData.Add("value", v);
                     }
 
@@ -211,7 +218,7 @@ namespace CrossBoardUtil
                     {
                         try
                         {
-                            CommandData.Add("csv", arg.ToLower().Replace("--csv=", ""));
+                            CommandData.Add("csv", arg.Substring("--csv=".Length));
                         }
                         catch
                         {
@@ -366,6 +373,7 @@ namespace CrossBoardUtil
                                 {
                                     if (a.DriverException != null)
                                     {
+                                        System.Environment.ExitCode = 9900;
                                         Console.WriteLine(a.DriverException.Message);
                                     }
                                     else
