@@ -22,10 +22,12 @@ namespace Sydevia.Devices.CrossBoardAccessLib
             }
             catch (TimeoutException exc)
             {
+                client.Abort();
                 throw;
             }
             catch (CommunicationException exc)
             {
+                client.Abort();
                 throw;
             }
         }

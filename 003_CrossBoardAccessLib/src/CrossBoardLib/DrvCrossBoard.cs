@@ -144,13 +144,13 @@ namespace Sydevia.Devices.CrossBoardLib
         }
 
         /// <summary>
-        /// Таблица настроек: колонки "Название (N)" типа поля, одна строка
+        /// Таблица настроек: колонки "Название (N)" типа поля (байты для таблиц, кроме 1), одна строка
         /// </summary>
         public DataTable GetCrossBoardTable(byte num)
         {
             DataTable table = new DataTable("CrossBoardTable" + num);
             for (byte i = 0; i < Table1Fields.Length; i++)
-                table.Columns.Add(Table1Fields[i].Name + " (" + i + ")", Table1Fields[i].DataType);
+                table.Columns.Add(Table1Fields[i].Name + " (" + i + ")", num == 1 ? Table1Fields[i].DataType : typeof(byte[]));
             object[] values = new object[Table1Fields.Length];
             for (byte i = 0; i < Table1Fields.Length; i++)
             {
@@ -174,7 +174,7 @@ namespace Sydevia.Devices.CrossBoardLib
         }
 
         /// <summary>
-        /// Запись поля: string, Int32, Int16 или байты для прочих типов
+        /// Запись поля: string, Int32, Int16, byte или байты для прочих типов
         /// </summary>
         public void WriteTableField(byte tableNum, short tableRow, byte tableField, Object value)
         {
@@ -189,6 +189,8 @@ namespace Sydevia.Devices.CrossBoardLib
                 bytes = BitConverter.GetBytes((Int32)value);
             else if (value is Int16)
                 bytes = BitConverter.GetBytes((Int16)value);
+            else if (value is byte)
+                bytes = new byte[] { (byte)value };
             else
                 bytes = (byte[])value;
 
