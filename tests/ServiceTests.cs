@@ -1,11 +1,15 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using Sydevia.Devices.Common;
 using Sydevia.Devices.CrossBoardAccessLib;
+using Sydevia.Devices.CrossBoardAccessLib.WCFCOMAccess;
 using Sydevia.Devices.CrossBoardLib;
 using Xunit;
 
@@ -89,6 +93,19 @@ namespace Tests
         {
             Assert.StartsWith("02 51 19 FC 00", BoardFixture.Run("/s5", "--package=02 51 01 FC AE"));
             Assert.Contains("SendData: выполнено, отправлено 02 51 01 FC AE", ServiceOutput);
+        }
+
+        [Fact]
+        public void ReplyOfUnexpectedTypeIsRejected()
+        {
+            MemoryStream ms = new MemoryStream();
+            new BinaryFormatter().Serialize(ms, new ArrayList { 1 });
+            OperationResult result = new OperationResult();
+            result._ret = ms.ToArray();
+            object wrap = Activator.CreateInstance(typeof(CrossBoardAccess).Assembly.GetType(
+                "Sydevia.Devices.CrossBoardAccessLib.OperationResultWrapper"), BindingFlags.Instance | BindingFlags.Public, null, new object[] { result }, null);
+            TargetInvocationException e = Assert.Throws<TargetInvocationException>(() => wrap.GetType().GetProperty("Ret_Value").GetValue(wrap, null));
+            Assert.IsType<SerializationException>(e.InnerException);
         }
 
         [Fact]
