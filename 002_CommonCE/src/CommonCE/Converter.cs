@@ -312,9 +312,9 @@ namespace Sydevia.ParkMaster.Common.Compat
 		{
 			UInt32 mask = 0xff00ff00;
 			List<byte> arr = new List<byte>(16);
-			arr.AddRange(BitConverter.GetBytes(value));
-			arr.AddRange(BitConverter.GetBytes(~value));
-			arr.AddRange(BitConverter.GetBytes(value));
+			arr.AddRange(BitConverter.GetBytes((int)value));
+			arr.AddRange(BitConverter.GetBytes(~(int)value));
+			arr.AddRange(BitConverter.GetBytes((int)value));
 			arr.AddRange(BitConverter.GetBytes(mask));
 			arr.CopyTo(data, start);
 		}

@@ -25,6 +25,7 @@ namespace Sydevia.ParkMaster.Common.Compat
         public void SetNull()
         {
             isnull = true;
+            value = Converter.CardDateMin;
             Datetime = null;
         }
 
@@ -40,10 +41,12 @@ namespace Sydevia.ParkMaster.Common.Compat
             if (value == Converter.CardDateMin)
             {
                 isnull = true;
+                Datetime = null;
                 return false;
             }
 
             isnull = false;
+            Datetime = value.ToString("yyyy-MM-dd HH:mm:ss");
 
             return true;
         }

@@ -112,13 +112,15 @@ namespace Sydevia.ParkMaster.Common.Components
 
         static public string ShowBox(string header)
         {
-            MyInputBox myd = new MyInputBox();
-            myd.Text = header;
-            myd.Left = (Screen.PrimaryScreen.Bounds.Width - myd.Width) / 2;
-            myd.Top = (Screen.PrimaryScreen.Bounds.Height - myd.Height) / 2;
-            if (myd.ShowDialog() == DialogResult.OK)
+            using (MyInputBox myd = new MyInputBox())
             {
-                return myd.result;
+                myd.Text = header;
+                myd.Left = (Screen.PrimaryScreen.Bounds.Width - myd.Width) / 2;
+                myd.Top = (Screen.PrimaryScreen.Bounds.Height - myd.Height) / 2;
+                if (myd.ShowDialog() == DialogResult.OK)
+                {
+                    return myd.result;
+                }
             }
             return "";
         }
