@@ -68,6 +68,10 @@ namespace Tests
             Converter.BooleanToBit(true, 8, 0, flags);
             Assert.Equal(0, flags[0]);
 
+            byte[] block = new byte[16];
+            Converter.SetELcash(100, 0, block);
+            Assert.Equal(new byte[] { 100, 0, 0, 0, 0x9B, 0xFF, 0xFF, 0xFF, 100, 0, 0, 0, 0, 0xFF, 0, 0xFF }, block);
+
             Assert.Equal(123456789UL, Converter.DESDeCryptInt64(Converter.DESCryptInt64(123456789UL)));
             Assert.Equal(new byte[] { 1, 2, 3 }, Converter.DESDeCryptBytes(Converter.DESCryptBytes(new byte[] { 1, 2, 3 }), 3));
         }
