@@ -80,6 +80,13 @@ AS
         VALUES (@CreatedAt, @AuditId, @AuditExtensionTypeId, @Data)
     SET @Id = SCOPE_IDENTITY()
 GO
+-- Записи аудита модуля и пользователя
+CREATE PROCEDURE SA_Audit_GetArray @ModuleId INT, @UserId INT
+AS
+    SELECT Id, CreatedAt, ModuleId, UserId, AuditTypeId FROM SA_Audit
+    WHERE ModuleId = @ModuleId AND UserId = @UserId
+    ORDER BY Id
+GO
 -- Расширения записи аудита (все записи, если @AuditId не задан; все типы, если не задан @AuditTypeId)
 CREATE PROCEDURE SA_AuditExtension_GetArray @AuditId BIGINT = NULL, @AuditTypeId INT = NULL
 AS

@@ -116,6 +116,11 @@ namespace SqlServerStub
                         p["Id"] = Insert(_extensions, transaction, _extensions.NextId(), now,
                             Number(p, "AuditId"), (int)Number(p, "AuditExtensionTypeId"), p["Data"])[0];
                         break;
+                    case "SA_Audit_GetArray":
+                        long moduleId = Number(p, "ModuleId"), userId = Number(p, "UserId");
+                        return Select(new[] { "Id", "CreatedAt", "ModuleId", "UserId", "AuditTypeId" },
+                            new[] { typeof(long), typeof(DateTime), typeof(int), typeof(int), typeof(int) },
+                            _audits.Rows.FindAll(delegate(object[] row) { return (int)row[2] == moduleId && (int)row[3] == userId; }));
                     case "SA_AuditExtension_GetArray":
                         long auditId = Number(p, "AuditId"), typeId = Number(p, "AuditTypeId");
                         return Select(new[] { "Id", "CreatedAt", "AuditId", "AuditExtensionTypeId", "Data" },

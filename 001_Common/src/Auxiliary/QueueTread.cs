@@ -71,7 +71,10 @@ namespace Briririx.ParkMaster.Common.Auxiliary
         {
             get
             {
-                return _q.Count > 0;
+                lock (this)
+                {
+                    return _q.Count > 0;
+                }
             }
         }
     }

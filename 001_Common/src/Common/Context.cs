@@ -140,6 +140,8 @@ namespace Briririx.ParkMaster.Common.Audit {
                 } finally {
                     if (auditor2 != null)
                         auditor2.Dispose();
+                    if (auditor != null)
+                        auditor.Dispose();
                 }
             }
 
@@ -158,9 +160,10 @@ namespace Briririx.ParkMaster.Common.Audit {
         #region User
 
         public static int GetDefaultUserId() {
-            SA_Dalc oDalc = new SA_Dalc();
-            int oUserId = oDalc.UserIdSelectByName("Супервизор");
-            return oUserId;
+            using (SA_Dalc oDalc = new SA_Dalc()) {
+                int oUserId = oDalc.UserIdSelectByName("Супервизор");
+                return oUserId;
+            }
         }
 
         int _userId;

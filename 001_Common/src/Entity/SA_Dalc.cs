@@ -10,13 +10,14 @@ using Briririx.ParkMaster.Common.DataAccess;
 using Sydevia.ParkMaster.Common.Compat;
 
 namespace Briririx.ParkMaster.Common.Entity {
-    internal class SA_Dalc {
+    internal class SA_Dalc : IDisposable {
 
         const string SessionMustBeSetError = "Сессия работы с БД не была установлена";
         IDBSession _DBSession;
+        LiteDBSession _OwnSession;
 
         public SA_Dalc() {
-            _DBSession = new LiteDBSession(DalcCache.ConnectionStringStatic);
+            _DBSession = _OwnSession = new LiteDBSession(DalcCache.ConnectionStringStatic);
         }
 
         public SA_Dalc(IDBSession session) {
@@ -24,7 +25,14 @@ namespace Briririx.ParkMaster.Common.Entity {
         }
 
         public SA_Dalc(SqlConnection connection) {
-            _DBSession = new LiteDBSession(connection.ConnectionString);
+            _DBSession = _OwnSession = new LiteDBSession(connection.ConnectionString);
+        }
+
+        /// <summary>
+        /// Закрывает сессию, открытую этим объектом (переданную сессию закрывает её владелец)
+        /// </summary>
+        public void Dispose() {
+            if (_OwnSession != null) _OwnSession.Dispose();
         }
 
         public ModuleInfo ModuleSelectByCode(string code) {
@@ -109,7 +117,7 @@ namespace Briririx.ParkMaster.Common.Entity {
             List<SqlParameter> oParamsList = new List<SqlParameter>();
             DALHelper.AddIdAsParameter(oParamsList, "ModuleId", moduleId);
             DALHelper.AddIdAsParameter(oParamsList, "UserId", userId);
-            using (SqlDataReader reader = (SqlDataReader)SQLHelper.ExecuteReader("SA_AuditExtension_GetArray",
+            using (SqlDataReader reader = (SqlDataReader)SQLHelper.ExecuteReader("SA_Audit_GetArray",
                 CommandType.StoredProcedure, _DBSession.Connection, oParamsList)) {
                 while (reader.Read()) {
                     Audit oCurAudit = new Audit();

@@ -89,7 +89,7 @@ namespace Briririx.ParkMaster.Common.Audit
         Logger.VerboseTrace(message + ", eventId=" + eventId);
         if (String.IsNullOrEmpty(message)) return;
         //обрезаем строку до максимальной длины, если нужно
-        if (message.Length > 0x8000) message = message.Substring(0, 0x8000);
+        if (message.Length > 31839) message = message.Substring(0, 31839);
         EventLog.WriteEntry(
           "ParkMaster",
           message,
@@ -124,8 +124,8 @@ namespace Briririx.ParkMaster.Common.Audit
 					ae.AuditTypeId = _ExtTypeCache.ToId(extTypeEnum);
 					ae.Data = fullMessage;
 
-					SA_Dalc dalc = new SA_Dalc();
-					dalc.AuditExtensionInsert(ae);
+					using (SA_Dalc dalc = new SA_Dalc())
+						dalc.AuditExtensionInsert(ae);
 					return;
 
 				}
@@ -337,8 +337,9 @@ namespace Briririx.ParkMaster.Common.Audit
 				if (string.IsNullOrEmpty(moduleCode)) throw new BaseException("Код модуля не указан.");
 				Context curContext = Context.CurrentNoCheck;
 				if (curContext == null) throw new BaseException("Нет контекста.");
-				SA_Dalc dalc = new SA_Dalc();
-				ModuleInfo moduleInfo = dalc.ModuleSelectByCode(moduleCode);
+				ModuleInfo moduleInfo;
+				using (SA_Dalc dalc = new SA_Dalc())
+					moduleInfo = dalc.ModuleSelectByCode(moduleCode);
 				if (null == moduleInfo) throw new BaseException(Util.FormatMessage("Модуль с кодом {0} не найден.", moduleCode));
 				int moduleId = moduleInfo.Id;
 				int userId = curContext.UserId;
@@ -404,11 +405,12 @@ namespace Briririx.ParkMaster.Common.Audit
       if (Logger.Enabled) Logger.VerboseTrace("CreateAuditRecord.Begin. moduleId="
         + moduleId + ", userId=" + userId + ", action=" + action + ", message=" + message + ".");
 			Entity.Audit audit = new Entity.Audit();
-      SA_Dalc dalc = new SA_Dalc();
 			audit.ModuleId = moduleId;
 			audit.UserId = userId;
 			audit.TypeId = _TypeCache.GetTypeId(action);
-			long result = dalc.AuditInsert(audit);
+			long result;
+			using (SA_Dalc dalc = new SA_Dalc())
+				result = dalc.AuditInsert(audit);
 			return result;
 		}
 

@@ -284,6 +284,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
         public static DataSet FillDataSet(DataSet dataSet, SqlDataAdapter adapter, DBSession session)
         {
             adapter.SelectCommand.Connection = session.Connection;
+            adapter.SelectCommand.Transaction = session.Transaction;
             adapter.Fill(dataSet);
             return dataSet;
         }
@@ -393,11 +394,13 @@ namespace Briririx.ParkMaster.Common.DataAccess
             DataTable table = new DataTable();
             table.Locale = CommonConst.CultureRUS;
 
-            SqlCommand command = (SqlCommand)PrepareCommand(procedureName, session, parameters);
-            command.CommandType = CommandType.StoredProcedure;
+            using (SqlCommand command = (SqlCommand)PrepareCommand(procedureName, session, parameters))
+            {
+                command.CommandType = CommandType.StoredProcedure;
 
-            SqlDataAdapter adapter = new SqlDataAdapter(command);
-            adapter.Fill(table);
+                using (SqlDataAdapter adapter = new SqlDataAdapter(command))
+                    adapter.Fill(table);
+            }
             return table;
         }
 

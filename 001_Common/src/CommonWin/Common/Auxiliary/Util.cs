@@ -670,9 +670,9 @@ namespace Briririx.ParkMaster.Common.Auxiliary
             int iBeginning = systemErrorMessage.IndexOf(SystemErrorBeginning);
             if (iBeginning < 0) return null;
             int iLength = systemErrorMessage.Length;
-            int iValue = iLength - SystemErrorBeginningLength - 1;
+            int iValue = iLength - iBeginning - SystemErrorBeginningLength - 1;
             if (iValue <= 0) return null;// код ошибки не найден
-            string sValue = systemErrorMessage.Substring(SystemErrorBeginningLength, iValue);
+            string sValue = systemErrorMessage.Substring(iBeginning + SystemErrorBeginningLength, iValue);
             int iSystemErrorCode;
             bool isOk = int.TryParse(sValue, out iSystemErrorCode);
             if (!isOk) return null; // если код ошибки не опознан как число, вернем при IndexOf

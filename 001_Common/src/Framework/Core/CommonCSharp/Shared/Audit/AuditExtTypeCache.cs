@@ -30,7 +30,9 @@ namespace Briririx.ParkMaster.Common.Audit
 		{
 			FillNames();
 
-			AuditType[] AuditExtensionTypes = new SA_Dalc().AuditExtensionTypeGetArray();
+			AuditType[] AuditExtensionTypes;
+			using (SA_Dalc dalc = new SA_Dalc())
+				AuditExtensionTypes = dalc.AuditExtensionTypeGetArray();
 			lock (_Cache)
 			{
 				if (_Cache.Count > 0)

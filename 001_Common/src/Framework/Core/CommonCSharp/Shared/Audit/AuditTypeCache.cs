@@ -23,7 +23,8 @@ namespace Briririx.ParkMaster.Common.Audit
 				AuditType type = new AuditType();
 				type.Code = action;
 				type.Description = action;
-				id = new SA_Dalc().AuditTypeInsert(type);
+				using (SA_Dalc dalc = new SA_Dalc())
+					id = dalc.AuditTypeInsert(type);
 				_Cache.Add(action, id);
 				return id;
 			}
@@ -34,7 +35,9 @@ namespace Briririx.ParkMaster.Common.Audit
 		/// </summary>
 		protected override void OnCacheInit()
 		{
-			AuditType[] auditTypes = new SA_Dalc().AuditTypeGetArray();
+			AuditType[] auditTypes;
+			using (SA_Dalc dalc = new SA_Dalc())
+				auditTypes = dalc.AuditTypeGetArray();
 			lock (_Cache)
 			{
 				foreach (AuditType type in auditTypes)
