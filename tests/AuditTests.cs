@@ -37,6 +37,13 @@ namespace Tests
             Assert.Equal(Error, error["AuditExtensionTypeId"]);
             Assert.Equal(message["AuditId"], error["AuditId"]);
 
+            // записи аудита модуля ParkMaster и пользователя Супервизор: среди них запись этой задачи
+            object dalc = Activator.CreateInstance(typeof(Auditor).Assembly.GetType("Briririx.ParkMaster.Common.Entity.SA_Dalc"), true);
+            bool found = false;
+            foreach (object audit in (Array)dalc.GetType().GetMethod("AuditGetArray").Invoke(dalc, new object[] { 1, 1 }))
+                found |= Equals(audit.GetType().GetField("Id").GetValue(audit), message["AuditId"]);
+            Assert.True(found);
+
             Auditor.StartTask("ParkMaster", "Проверка аудита", "Старт {0}", "смены");
             DataRow start = Single("Старт смены");
             Assert.Equal(TaskStart, start["AuditExtensionTypeId"]);
@@ -139,6 +146,23 @@ namespace Tests
         }
 
         [Fact]
+        public void C3_DalcReleasesItsConnection()
+        {
+            string connectionString = DalcCache.ConnectionStringStatic;
+            try
+            {
+                // в пуле одно соединение: следующий вызов ждёт его не дольше 2 с
+                DalcCache.ConnectionStringStatic = connectionString + ";Max Pool Size=1;Connect Timeout=2";
+                Assert.Equal(1, Context.GetDefaultUserId());
+                Assert.Equal(1, Context.GetDefaultUserId());
+            }
+            finally
+            {
+                DalcCache.ConnectionStringStatic = connectionString;
+            }
+        }
+
+        [Fact]
         public void C3_SQLHelperThroughSessionAndConnection()
         {
             using (DBSession session = new DBSession())
@@ -149,6 +173,9 @@ namespace Tests
                 DataTable types = SQLHelper.ExecuteDataTable("SA_AuditExtensionType_GetArray", CommandType.StoredProcedure, session, null);
                 Assert.Equal(7, types.Rows.Count);
                 Assert.Equal("TaskDone", types.Rows[6]["Code"]);
+                SqlDataAdapter adapter = new SqlDataAdapter(new SqlCommand("SA_AuditType_GetArray"));
+                adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
+                Assert.NotEmpty(SQLHelper.FillDataSet(new DataSet(), adapter, session).Tables[0].Rows);
                 session.Commit();
             }
             using (LiteDBSession session = new LiteDBSession(DalcCache.ConnectionStringStatic))
