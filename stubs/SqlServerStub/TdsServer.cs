@@ -2,7 +2,9 @@
 // Небольшой слушатель протокола TDS 7.4 на 127.0.0.1, достаточный для System.Data.SqlClient в Mono:
 // PRELOGIN (без шифрования), LOGIN7 (любой SQL-логин), вызовы RPC хранимых процедур схемы 001_Common/sql/ParkMaster.sql
 // над таблицами в памяти (Database.cs), наборы результатов, выходные параметры, код возврата и транзакции
-// (begin, commit, rollback с отменой изменений). Обычный SQL-пакет получает ошибку: заглушка выполняет только процедуры.
+// (begin, commit, rollback с отменой изменений). Для SqlCommandBuilder - схема процедуры под SET FMTONLY ON и
+// SET NO_BROWSETABLE ON (базовая таблица, ключ Id) и его INSERT, UPDATE, DELETE через sp_executesql.
+// Прочие SQL-пакеты получают ошибку: заглушка выполняет только процедуры.
 // Запуск: mono SqlServerStub.exe ПОРТ
 using System;
 using System.Collections.Generic;
@@ -39,6 +41,7 @@ namespace SqlServerStub
         readonly Database _db;
         List<Action> _transaction;
         long _transactionId;
+        bool _schemaOnly;
 
         TdsServer(TcpClient client, Database db)
         {
@@ -61,6 +64,7 @@ namespace SqlServerStub
                     {
                         case 0x12: PreLogin(w); break;
                         case 0x10: Login(w); break;
+                        case 0x01: SqlBatch(new TdsReader(message), w); break;
                         case 0x03: Rpc(new TdsReader(message), w); break;
                         case 0x0E: TransactionRequest(new TdsReader(message), w); break;
                         case 0x06: w.Done(0xFD, 0x0020, 0, 0); break;
@@ -183,6 +187,20 @@ namespace SqlServerStub
             _transaction = null;
         }
 
+        /// <summary>
+        /// Только SET FMTONLY и SET NO_BROWSETABLE, которыми SqlCommandBuilder читает схему процедуры
+        /// </summary>
+        void SqlBatch(TdsReader r, TdsWriter w)
+        {
+            r.SkipAllHeaders();
+            string text = r.Ucs2(r.Remaining / 2).Trim();
+            if (text.StartsWith("SET FMTONLY") || text.StartsWith("SET NO_BROWSETABLE"))
+                _schemaOnly = text.EndsWith("SET FMTONLY ON;");
+            else
+                w.Error("Заглушка SQL Server выполняет только хранимые процедуры.");
+            w.Done(0xFD, text.StartsWith("SET") ? 0 : 0x0002, 0, 0);
+        }
+
         void Rpc(TdsReader r, TdsWriter w)
         {
             r.SkipAllHeaders();
@@ -198,14 +216,20 @@ namespace SqlServerStub
                 p.Name = r.BVarChar();
                 byte status = r.Byte();
                 p.Value = r.TypedValue(out p.TypeInfo);
-                parameters[p.Name.TrimStart('@')] = p.Value;
+                parameters[p.Name.Length == 0 ? "#" + p.Ordinal : p.Name.TrimStart('@')] = p.Value; // sp_executesql: #0 - запрос
                 if ((status & 0x01) != 0) outputs.Add(p);
             }
 
             Database.Result result;
             try
             {
-                result = _db.Execute(name, parameters, _transaction);
+                if (name == "#10") // sp_executesql
+                {
+                    result = new Database.Result();
+                    result.RowCount = _db.ExecuteSql((string)parameters["#0"], parameters, _transaction);
+                }
+                else
+                    result = _db.Execute(name, parameters, _transaction);
             }
             catch (Exception e)
             {
@@ -215,9 +239,14 @@ namespace SqlServerStub
                 return;
             }
             Console.WriteLine(name + ": выполнена");
-            if (result.Columns != null)
+            if (result.Columns != null && _schemaOnly)
             {
-                w.ColumnMetadata(result.Columns, result.Types);
+                w.ColumnMetadata(result.Columns, result.Types, result.Table);
+                w.Done(0xFF, 0x0001, 0xC1, 0);
+            }
+            else if (result.Columns != null)
+            {
+                w.ColumnMetadata(result.Columns, result.Types, null);
                 foreach (object[] row in result.Rows)
                 {
                     w.Byte(0xD1);
@@ -259,6 +288,7 @@ namespace SqlServerStub
         public TdsReader(byte[] data) { _data = data; }
 
         public bool HasMore { get { return _pos < _data.Length; } }
+        public int Remaining { get { return _data.Length - _pos; } }
         public byte Peek() { return _data[_pos]; }
         public byte Byte() { return _data[_pos++]; }
         public int UInt16() { _pos += 2; return BitConverter.ToUInt16(_data, _pos - 2); }
@@ -417,17 +447,35 @@ namespace SqlServerStub
             return info;
         }
 
-        public void ColumnMetadata(string[] names, Type[] types)
+        /// <summary>
+        /// COLMETADATA; с таблицей (схема для SqlCommandBuilder) - колонки не NULL и изменяемые, Id - IDENTITY и ключ,
+        /// затем TABNAME и COLINFO
+        /// </summary>
+        public void ColumnMetadata(string[] names, Type[] types, string table)
         {
             Byte(0x81);
             UInt16(names.Length);
             for (int i = 0; i < names.Length; i++)
             {
                 Int32(0);
-                UInt16(0x0001); // fNullable
+                if (table == null) UInt16(0x0001); // fNullable
+                else UInt16(names[i] == "Id" ? 0x0018 : 0x0008); // usUpdateable = 1, fIdentity
                 Bytes(TypeInfo(types[i]));
                 BVarChar(names[i]);
             }
+            if (table == null) return;
+            TdsWriter tableName = new TdsWriter();
+            tableName.Byte(1);
+            tableName.UsVarChar(table);
+            Token(0xA4, tableName);
+            TdsWriter columns = new TdsWriter();
+            for (int i = 0; i < names.Length; i++)
+            {
+                columns.Byte((byte)(i + 1));
+                columns.Byte(1);
+                columns.Byte((byte)(names[i] == "Id" ? 0x08 : 0)); // KEY
+            }
+            Token(0xA5, columns);
         }
 
         public void ReturnValue(Parameter p, object value)

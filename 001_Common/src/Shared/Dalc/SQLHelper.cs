@@ -277,6 +277,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
                     command.Parameters.AddWithValue(param.Key.ToString(), param.Value);
 
             SqlDataAdapter adapter = new SqlDataAdapter(command);
+            SqlCommandBuilder builder = new SqlCommandBuilder(adapter);
             adapter.Update(table);
             table.AcceptChanges();
         }
