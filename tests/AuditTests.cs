@@ -146,6 +146,22 @@ namespace Tests
         }
 
         [Fact]
+        public void C3_SaveDataTableWritesAddedAndChangedRows()
+        {
+            using (DBSession session = new DBSession())
+            {
+                DataTable types = SQLHelper.ExecuteDataTable("SA_AuditType_GetArray", CommandType.StoredProcedure, session, null);
+                types.Rows.Add(0, "Сохранение", "Добавлен");
+                SQLHelper.SaveDataTable("SA_AuditType_GetArray", null, types, session);
+                types = SQLHelper.ExecuteDataTable("SA_AuditType_GetArray", CommandType.StoredProcedure, session, null);
+                types.Select("Code = 'Сохранение'")[0]["Description"] = "Изменён";
+                SQLHelper.SaveDataTable("SA_AuditType_GetArray", null, types, session);
+                session.Commit();
+            }
+            Assert.Equal("Изменён", DatabaseFixture.Select("SA_AuditType_GetArray").Select("Code = 'Сохранение'")[0]["Description"]);
+        }
+
+        [Fact]
         public void C3_DalcReleasesItsConnection()
         {
             string connectionString = DalcCache.ConnectionStringStatic;
