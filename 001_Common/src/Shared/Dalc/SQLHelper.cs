@@ -399,8 +399,8 @@ namespace Briririx.ParkMaster.Common.DataAccess
             {
                 command.CommandType = CommandType.StoredProcedure;
 
-                using (SqlDataAdapter adapter = new SqlDataAdapter(command))
-                    adapter.Fill(table);
+                SqlDataAdapter adapter = new SqlDataAdapter(command);
+                adapter.Fill(table);
             }
             return table;
         }
