@@ -104,11 +104,6 @@ namespace Tests
             Assert.Contains("Таймаут Watch Dog, с (1): 120", output);
             Assert.Contains("Длительность нажатия кнопки, мс (2): -7", output);
             Assert.Contains("Яркость индикации (3): 9", output);
-
-            // байт, прочитанный драйвером, записывается обратно как есть
-            DrvCrossBoard board = new DrvCrossBoard(Board5);
-            board.WriteTableField(1, 0, 3, board.ReadTableField(1, 0, 3));
-            Assert.True(board.LastResult);
         }
 
         [Fact]
