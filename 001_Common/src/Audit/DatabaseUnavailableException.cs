@@ -46,9 +46,9 @@ namespace Briririx.ParkMaster.Common.Auxiliary
         {
             switch (errorCode)
             {
-                case 1001:
+                case ErrorCodes.DatabaseNotAvailableTemporarily:
                     return DatabaseNotAvailableTemporarily;
-                case 1002:
+                case ErrorCodes.DatabaseNotAvailable:
                     return DatabaseNotAvailable;
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using Briririx.ParkMaster.Common.Auxiliary;
 using Briririx.ParkMaster.Common.DataAccess;
 
 namespace Briririx.ParkMaster.Common.DataAccess
@@ -68,7 +69,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
         /// <summary>Создание объекта-команды</summary>
         public SqlCommand CreateCommand() {
             SqlCommand oCmd = Connection.CreateCommand();
-            if (oCmd.CommandTimeout < 600) oCmd.CommandTimeout = 600;
+            if (oCmd.CommandTimeout < CommonConst.DefaultCommandTimeout) oCmd.CommandTimeout = CommonConst.DefaultCommandTimeout;
             oCmd.Transaction = Transaction;
             return oCmd;
         }

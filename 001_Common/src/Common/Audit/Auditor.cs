@@ -66,7 +66,7 @@ namespace Briririx.ParkMaster.Common.Audit
         try
         {
           string msg = humanMessage + " " + ex.ToString();
-          LogToSysEvent(msg, false, 130);
+          LogToSysEvent(msg, false, CommonConst.AuditWriteSingleRecordError);
           Auditor ad = new Auditor();
           ad.LogToFile(AuditExtType.Error, msg);
         }
@@ -163,7 +163,7 @@ namespace Briririx.ParkMaster.Common.Audit
         // если это сообщение появилось, то в компонентсах разработчика
         // завелась ошибка и надо её исправлять
 				string errMessage = message + Environment.NewLine + "Ошибка записи в файл: " + exWriteFile.ToString();
-        LogToSysEvent(errMessage, false, 129);
+        LogToSysEvent(errMessage, false, CommonConst.AuditWriteFileError);
 			}
 		}
 

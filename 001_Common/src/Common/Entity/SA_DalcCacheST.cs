@@ -39,7 +39,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
           connection.Dispose();
           connection = null;
         }
-        throw new DatabaseUnavailableException(1002, e);
+        throw new DatabaseUnavailableException(ErrorCodes.DatabaseNotAvailable, e);
       }
     }
     /// <summary>
@@ -66,7 +66,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
           connection.Dispose();
           connection = null;
         }
-        throw new DatabaseUnavailableException(1002, e);
+        throw new DatabaseUnavailableException(ErrorCodes.DatabaseNotAvailable, e);
       }
     }
     /// <summary>
@@ -93,7 +93,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
       // Create the new command.
       SqlCommand command = new SqlCommand(commandText, connection);
       command.CommandType = CommandType.StoredProcedure;
-      command.CommandTimeout = 600; // в секундах
+      command.CommandTimeout = CommonConst.DefaultCommandTimeout; // в секундах
       return command;
 		}
 

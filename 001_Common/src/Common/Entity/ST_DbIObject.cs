@@ -40,7 +40,7 @@ namespace Briririx.ParkMaster.Common.Entity
             {
                 string result = base.DescriptionFull + ", Версия=\""
                     + RealVersion +
-                    (SetupDate.Year < 1900 ? null :
+                    (SetupDate.Year < CommonConst.YearMin ? null :
                     "\", Дата установки=\"" + SetupDate)
                     + "\", Активен=\""
                     + (Active ? "Да" : "Нет")

@@ -46,7 +46,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             if (null == connection) throw new ArgumentNullException("connection");
 
             SqlCommand command = connection.CreateCommand();
-            if (command.CommandTimeout < 600) command.CommandTimeout = 600;
+            if (command.CommandTimeout < CommonConst.DefaultCommandTimeout) command.CommandTimeout = CommonConst.DefaultCommandTimeout;
             command.CommandText = query;
 
             AddCommandParams(command, parameters);
@@ -200,7 +200,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             SqlCommand command = (SqlCommand)PrepareCommand(query, session, parameters);
             try
             {
-                command.CommandTimeout = 0;
+                command.CommandTimeout = CommonConst.UnlimitedCommandTimeout;
                 command.CommandType = commandType;
                 IAsyncResult cResult = command.BeginExecuteNonQuery();
                 cResult.AsyncWaitHandle.WaitOne();
@@ -223,7 +223,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             SqlCommand command = (SqlCommand)PrepareCommand(query, connection, parameters);
             try
             {
-                command.CommandTimeout = 0;
+                command.CommandTimeout = CommonConst.UnlimitedCommandTimeout;
                 command.CommandType = commandType;
                 IAsyncResult cResult = command.BeginExecuteNonQuery();
                 cResult.AsyncWaitHandle.WaitOne();

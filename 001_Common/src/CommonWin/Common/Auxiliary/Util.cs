@@ -132,7 +132,7 @@ namespace Briririx.ParkMaster.Common.Auxiliary
 
 		public static DateTime DATE_MIN
 		{
-			get { return new DateTime(1900, 1, 1); }
+			get { return new DateTime(CommonConst.YearMin, 1, 1); }
 		}
 
 		public const int NO_ID = 0;

@@ -362,7 +362,7 @@ namespace CrossBoardUtil
                         {
                             if (CommandData.ContainsKey("package"))
                             {
-                                DeviceConnectionParams ConnectionParams = new DeviceConnectionParams((int)CommandData["port"], 9600, 0);
+                                DeviceConnectionParams ConnectionParams = new DeviceConnectionParams((int)CommandData["port"], DrvCrossBoard.DefaultBaudRate, 0);
                                 ICrossBoard a = CrossBoardAccess.Create(ConnectionParams);
                                 try
                                 {
@@ -456,7 +456,7 @@ namespace CrossBoardUtil
 
                                     for (int a = startAddress; a <= endAddress; a++)
                                     {
-                                        DeviceConnectionParams ConnectionParams = new DeviceConnectionParams(port, 9600, a);
+                                        DeviceConnectionParams ConnectionParams = new DeviceConnectionParams(port, DrvCrossBoard.DefaultBaudRate, a);
                                         if (CrossBoardAccess.TestConnection(ConnectionParams))
                                         {
                                             Find = true;
@@ -484,13 +484,13 @@ namespace CrossBoardUtil
 
                     case Command.GETDEVICE:
                         {
-                            byte DeviceAddress = 81;
+                            byte DeviceAddress = CrossBoardAccess.DEFAULT_ADDRESS;
                             if (CommandData.ContainsKey("da"))
                             {
                                 DeviceAddress = (byte)CommandData["da"];
                             }
 
-                            DeviceConnectionParams ConnectionParams = new DeviceConnectionParams((int)CommandData["port"], 9600,DeviceAddress );
+                            DeviceConnectionParams ConnectionParams = new DeviceConnectionParams((int)CommandData["port"], DrvCrossBoard.DefaultBaudRate,DeviceAddress );
 
                             ICrossBoard cb = CrossBoardAccess.Create(ConnectionParams);
 

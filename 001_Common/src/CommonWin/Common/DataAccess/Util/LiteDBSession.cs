@@ -2,6 +2,7 @@ using System;
 using System.Security.Permissions;
 using System.Data;
 using System.Data.SqlClient;
+using Briririx.ParkMaster.Common.Auxiliary;
 
 namespace Briririx.ParkMaster.Common.DataAccess
 {
@@ -37,7 +38,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
 		public SqlCommand CreateCommand()
 		{
 			SqlCommand result = _Connection.CreateCommand();
-			result.CommandTimeout = 600;
+			result.CommandTimeout = CommonConst.DefaultCommandTimeout;
 			return result;
 		}
 
