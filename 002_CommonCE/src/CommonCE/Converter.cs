@@ -303,7 +303,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		{
 			byte res;
 			value -= value / 100 * 100;
-			res = (byte)((int)(value / 10));
+			res = (byte)(value / 10);
 			byte low = (byte)(value - res * 10);
 			return (byte)(low + (res << 4));
 		}

@@ -83,26 +83,26 @@ namespace Sydevia.Devices.CrossBoardAccessLib
         public void _PressPCButton(byte button)
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "_PressPCButton", SerializeParams(new Object[]{button}));
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public void SetWD(bool on)
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "SetWD", SerializeParams(new Object[]{on}));
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
 
         }
 
         public void SetPC(bool on)
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "SetPC", SerializeParams(new Object[] { on }));
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public void WriteTableField(byte tableNum, short tableRow, byte tableField, Object value)
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "WriteTableField", SerializeParams(new Object[]{tableNum,tableRow,tableField,value}));
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
         #endregion
 
@@ -110,7 +110,7 @@ namespace Sydevia.Devices.CrossBoardAccessLib
         public void ChangeDeviceAddress(byte adr)
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "ChangeDeviceAddress", SerializeParams(new Object[] { adr }));
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
 
         }
         #endregion
@@ -119,19 +119,19 @@ namespace Sydevia.Devices.CrossBoardAccessLib
         public void ResetTable()
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "ResetTable", null);
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public void Reset()
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "Reset", null);
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public void DeleteCurrentSettings()
         {
             OperationResult result = _client.DoDeviceOperation(_guid, "DeleteCurrentSettings", null);
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public int ComPort
@@ -159,7 +159,7 @@ namespace Sydevia.Devices.CrossBoardAccessLib
         public void SaveCurrentSettings()
         {
             OperationResult result = _client.DoDeviceOperation(_guid,"SaveCurrentSettings",null);
-            OperationResultWrapper wrap = SetNewResult(result);
+            SetNewResult(result);
         }
 
         public bool LoadDefaultSettings()

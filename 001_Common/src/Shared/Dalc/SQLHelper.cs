@@ -209,7 +209,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             finally
             {
                 if (null != command)
-                    ((IDisposable)command).Dispose();
+                    command.Dispose();
             }
         }
         public static void ExecuteNonQueryAsync(string query, CommandType commandType,
@@ -232,7 +232,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             finally
             {
                 if (null != command)
-                    ((IDisposable)command).Dispose();
+                    command.Dispose();
             }
         }
 
@@ -362,7 +362,7 @@ namespace Briririx.ParkMaster.Common.DataAccess
             finally
             {
                 if (null != command)
-                    ((IDisposable)command).Dispose();
+                    command.Dispose();
             }
         }
 

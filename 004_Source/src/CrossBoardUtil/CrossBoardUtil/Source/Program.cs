@@ -206,7 +206,7 @@ namespace CrossBoardUtil
                     {
                         try
                         {
-                            CommandData.Add("button", System.Enum.Parse(typeof(PCButton), arg.ToLower().ToLower().Replace("--button=", ""), true));
+                            CommandData.Add("button", System.Enum.Parse(typeof(PCButton), arg.ToLower().Replace("--button=", ""), true));
                         }
                         catch
                         {
@@ -228,7 +228,7 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--newda="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--newda=", "");
+                        string day = arg.ToLower().Replace("--newda=", "");
                         try
                         {
                             CommandData.Add("newda", byte.Parse(day));
@@ -243,7 +243,7 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--da="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--da=", "");
+                        string day = arg.ToLower().Replace("--da=", "");
                         try
                         {
                             CommandData.Add("da", byte.Parse(day));
@@ -258,7 +258,7 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--startport="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--startport=", "");
+                        string day = arg.ToLower().Replace("--startport=", "");
                         try
                         {
                             CommandData.Add("startport", byte.Parse(day));
@@ -273,7 +273,7 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--endport="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--endport=", "");
+                        string day = arg.ToLower().Replace("--endport=", "");
                         try
                         {
                             CommandData.Add("endport", byte.Parse(day));
@@ -287,7 +287,7 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--startaddress="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--startaddress=", "");
+                        string day = arg.ToLower().Replace("--startaddress=", "");
                         try
                         {
                             CommandData.Add("startaddress", byte.Parse(day));
@@ -301,7 +301,7 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--endaddress="))
                     {
-                        string day = arg.ToLower().ToLower().Replace("--endaddress=", "");
+                        string day = arg.ToLower().Replace("--endaddress=", "");
                         try
                         {
                             CommandData.Add("endaddress", byte.Parse(day));
@@ -316,13 +316,13 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--package="))
                     {
-                        string[] splitstr = arg.ToLower().ToLower().Replace("--package=", "").Split(new char[] { ' ' });
+                        string[] splitstr = arg.ToLower().Replace("--package=", "").Split(new char[] { ' ' });
                         try
                         {
                             byte[] package = new byte[splitstr.Length];
                             for (int j = 0; j < splitstr.Length; j++)
                             {
-                                package[j] = byte.Parse(splitstr[j], System.Globalization.NumberStyles.HexNumber); ;
+                                package[j] = byte.Parse(splitstr[j], System.Globalization.NumberStyles.HexNumber);
                             }
                             CommandData.Add("package", package);
                         }
