@@ -202,13 +202,13 @@ namespace Briririx.ParkMaster.Common.Entity {
                 new SqlParameter("@PageSize", PageSize),
                 new SqlParameter("@SortString", SortString),
                 new SqlParameter("@MaxRowCount", maxRowsCount)};
-            DataTable oCount = SQLHelper.ExecuteDataTable("SA_AuditExtension_GetPage",
+            DataTable oTable = SQLHelper.ExecuteDataTable("SA_AuditExtension_GetPage",
            CommandType.StoredProcedure, _DBSession.Connection, oParams);
-            if ((oCount != null) && (oCount.Rows.Count > 0))
-                TotalRecordCount = (int)oCount.Rows[0]["CountRow"];
+            if ((oTable != null) && (oTable.Rows.Count > 0))
+                TotalRecordCount = (int)oTable.Rows[0]["CountRow"];
             else
                 TotalRecordCount = 0;
-            return oCount;
+            return oTable;
         }
 
         public static void SA_AddAuditError(string moduleCode, int userId, string data)

@@ -97,7 +97,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static byte[] DESCryptInt64(ulong data)
 		{
 			var ms = new MemoryStream();
-			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateEncryptor(d1, d2), CryptoStreamMode.Write);
+			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateEncryptor(cameraKey, cameraIV), CryptoStreamMode.Write);
 			var writer = new BinaryWriter(cs);
 			writer.Write(data);
 			writer.Close();
@@ -109,7 +109,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static byte[] DESCryptBytes(byte[] data)
 		{
 			var ms = new MemoryStream();
-			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateEncryptor(d1, d2), CryptoStreamMode.Write);
+			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateEncryptor(cameraKey, cameraIV), CryptoStreamMode.Write);
 			var writer = new BinaryWriter(cs);
 			writer.Write(data);
 			writer.Close();
@@ -121,7 +121,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 		public static UInt64 DESDeCryptInt64(byte[] arr)
 		{
 			var ms = new MemoryStream(arr, 0, 16);
-			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateDecryptor(d1, d2), CryptoStreamMode.Read);
+			var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateDecryptor(cameraKey, cameraIV), CryptoStreamMode.Read);
 			var reader = new BinaryReader(cs);
 			ulong res = 0;
 			res = reader.ReadUInt64();
@@ -366,8 +366,8 @@ namespace Sydevia.ParkMaster.Common.Compat
 
 		private static string SummaStringThree(string summa, ref int tempValue, int rod, string w1, string w2To4, string w5To10)
 		{
-			string unitet = string.Empty;
-			string des = string.Empty;
+			string desyatkiStr = string.Empty;
+			string sotniStr = string.Empty;
 			int ostatok = tempValue % 1000;
 			tempValue = tempValue / 1000;
 			if (ostatok == 0)
@@ -385,34 +385,34 @@ namespace Sydevia.ParkMaster.Common.Compat
 				switch (sotni)
 				{
 					case 0:
-						des = "";
+						sotniStr = "";
 						break;
 					case 1:
-						des = "сто ";
+						sotniStr = "сто ";
 						break;
 					case 2:
-						des = "двести ";
+						sotniStr = "двести ";
 						break;
 					case 3:
-						des = "триста ";
+						sotniStr = "триста ";
 						break;
 					case 4:
-						des = "четыреста ";
+						sotniStr = "четыреста ";
 						break;
 					case 5:
-						des = "пятьсот ";
+						sotniStr = "пятьсот ";
 						break;
 					case 6:
-						des = "шестьсот ";
+						sotniStr = "шестьсот ";
 						break;
 					case 7:
-						des = "семьсот ";
+						sotniStr = "семьсот ";
 						break;
 					case 8:
-						des = "восемьсот ";
+						sotniStr = "восемьсот ";
 						break;
 					case 9:
-						des = "девятьсот ";
+						sotniStr = "девятьсот ";
 						break;
 				}
 				ostatok = ostatok % 100;
@@ -422,66 +422,66 @@ namespace Sydevia.ParkMaster.Common.Compat
 				switch (desyatki)
 				{
 					case 0:
-						unitet = "";
+						desyatkiStr = "";
 						break;
 					case 1:
 						switch (ostatok)
 						{
 							case 10:
-								unitet = "десять ";
+								desyatkiStr = "десять ";
 								break;
 							case 11:
-								unitet = "одиннадцать ";
+								desyatkiStr = "одиннадцать ";
 								break;
 							case 12:
-								unitet = "двенадцать ";
+								desyatkiStr = "двенадцать ";
 								break;
 							case 13:
-								unitet = "тринадцать ";
+								desyatkiStr = "тринадцать ";
 								break;
 							case 14:
-								unitet = "четырнадцать ";
+								desyatkiStr = "четырнадцать ";
 								break;
 							case 15:
-								unitet = "пятнадцать ";
+								desyatkiStr = "пятнадцать ";
 								break;
 							case 16:
-								unitet = "шестнадцать ";
+								desyatkiStr = "шестнадцать ";
 								break;
 							case 17:
-								unitet = "семнадцать ";
+								desyatkiStr = "семнадцать ";
 								break;
 							case 18:
-								unitet = "восемнадцать ";
+								desyatkiStr = "восемнадцать ";
 								break;
 							case 19:
-								unitet = "девятнадцать ";
+								desyatkiStr = "девятнадцать ";
 								break;
 						}
 						break;
 					case 2:
-						unitet = "двадцать ";
+						desyatkiStr = "двадцать ";
 						break;
 					case 3:
-						unitet = "тридцать ";
+						desyatkiStr = "тридцать ";
 						break;
 					case 4:
-						unitet = "сорок ";
+						desyatkiStr = "сорок ";
 						break;
 					case 5:
-						unitet = "пятьдесят ";
+						desyatkiStr = "пятьдесят ";
 						break;
 					case 6:
-						unitet = "шестьдесят ";
+						desyatkiStr = "шестьдесят ";
 						break;
 					case 7:
-						unitet = "семьдесят ";
+						desyatkiStr = "семьдесят ";
 						break;
 					case 8:
-						unitet = "восемьдесят ";
+						desyatkiStr = "восемьдесят ";
 						break;
 					case 9:
-						unitet = "девяносто ";
+						desyatkiStr = "девяносто ";
 						break;
 				}
 				if (desyatki != 1)
@@ -533,7 +533,7 @@ namespace Sydevia.ParkMaster.Common.Compat
 							break;
 					}
 				}
-				summa = string.Format("{0}{1}{2}{3} {4}", des, unitet, edinici, tempPush.Trim(), summa.Trim());
+				summa = string.Format("{0}{1}{2}{3} {4}", sotniStr, desyatkiStr, edinici, tempPush.Trim(), summa.Trim());
 			}
 			return summa;
 		}
@@ -599,7 +599,7 @@ namespace Sydevia.ParkMaster.Common.Compat
         public static byte[] DESDeCryptBytes(byte[] arr, int count)
         {
             var ms = new MemoryStream(arr, 0, arr.Length);
-            var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateDecryptor(d1, d2), CryptoStreamMode.Read);
+            var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateDecryptor(cameraKey, cameraIV), CryptoStreamMode.Read);
             var reader = new BinaryReader(cs);
             byte[] res = reader.ReadBytes(count);
             reader.Close();
@@ -621,8 +621,8 @@ namespace Sydevia.ParkMaster.Common.Compat
 		/// <summary>
 		/// Ключ для расшифровки сообщений камер
 		/// </summary>
-		private static readonly byte[] d1 = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d, 0x0e, 0x0f, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18 };
-        private static readonly byte[] d2 = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
+		private static readonly byte[] cameraKey = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d, 0x0e, 0x0f, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18 };
+        private static readonly byte[] cameraIV = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
 
 		#endregion
     }

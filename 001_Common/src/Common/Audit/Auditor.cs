@@ -214,13 +214,13 @@ namespace Briririx.ParkMaster.Common.Audit
         Logger.VerboseTrace(resultMessage);
 				//запись в файл
 				lock (_Lock)
-				using (StreamWriter browser = new StreamWriter(
+				using (StreamWriter writer = new StreamWriter(
 					sFullPath, true, CommonConst.EncodingRUS))
         {
           for (int i = 0; i < 1; i++)
-            browser.WriteLine();
-					browser.WriteLine(resultMessage);
-					browser.Flush();
+            writer.WriteLine();
+					writer.WriteLine(resultMessage);
+					writer.Flush();
 				}
 			}
 			}
@@ -423,19 +423,19 @@ namespace Briririx.ParkMaster.Common.Audit
 		{
 			if (paramNameValues == null || paramNameValues.Length <= 0) return null;
 			StringBuilder sb = new StringBuilder();
-			bool first1 = true, first2 = false;
+			bool isKey = true, hasPrevious = false;
 			foreach (object o in paramNameValues)
 			{
 				// пропускаем NULL
 				if (null == o) continue;
 				// выводим разделитель (начиная со второго значения)
-				if (first2) sb.Append(first1 ? "; " : "=");
+				if (hasPrevious) sb.Append(isKey ? "; " : "=");
 				// значение parameter
 				string paramValue = o.ToString();
 				sb.Append(paramValue);
 				// отслеживаем какая сейчас половина пары key-value выводится
-				first1 = !first1;
-				first2 = true;
+				isKey = !isKey;
+				hasPrevious = true;
 			}
 			string result = sb.ToString();
 			if (string.IsNullOrEmpty(result)) return null;

@@ -228,10 +228,10 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--newda="))
                     {
-                        string day = arg.ToLower().Replace("--newda=", "");
+                        string v = arg.ToLower().Replace("--newda=", "");
                         try
                         {
-                            CommandData.Add("newda", byte.Parse(day));
+                            CommandData.Add("newda", byte.Parse(v));
                         }
                         catch
                         {
@@ -243,10 +243,10 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--da="))
                     {
-                        string day = arg.ToLower().Replace("--da=", "");
+                        string v = arg.ToLower().Replace("--da=", "");
                         try
                         {
-                            CommandData.Add("da", byte.Parse(day));
+                            CommandData.Add("da", byte.Parse(v));
                         }
                         catch
                         {
@@ -258,10 +258,10 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--startport="))
                     {
-                        string day = arg.ToLower().Replace("--startport=", "");
+                        string v = arg.ToLower().Replace("--startport=", "");
                         try
                         {
-                            CommandData.Add("startport", byte.Parse(day));
+                            CommandData.Add("startport", byte.Parse(v));
                         }
                         catch
                         {
@@ -273,10 +273,10 @@ namespace CrossBoardUtil
 
                     if (arg.ToLower().StartsWith("--endport="))
                     {
-                        string day = arg.ToLower().Replace("--endport=", "");
+                        string v = arg.ToLower().Replace("--endport=", "");
                         try
                         {
-                            CommandData.Add("endport", byte.Parse(day));
+                            CommandData.Add("endport", byte.Parse(v));
                         }
                         catch
                         {
@@ -287,10 +287,10 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--startaddress="))
                     {
-                        string day = arg.ToLower().Replace("--startaddress=", "");
+                        string v = arg.ToLower().Replace("--startaddress=", "");
                         try
                         {
-                            CommandData.Add("startaddress", byte.Parse(day));
+                            CommandData.Add("startaddress", byte.Parse(v));
                         }
                         catch
                         {
@@ -301,10 +301,10 @@ namespace CrossBoardUtil
                     }
                     if (arg.ToLower().StartsWith("--endaddress="))
                     {
-                        string day = arg.ToLower().Replace("--endaddress=", "");
+                        string v = arg.ToLower().Replace("--endaddress=", "");
                         try
                         {
-                            CommandData.Add("endaddress", byte.Parse(day));
+                            CommandData.Add("endaddress", byte.Parse(v));
                         }
                         catch
                         {
